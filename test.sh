@@ -1,7 +1,7 @@
 #!/bin/bash
 # Builds ExecAction and stubs/libuser32.dll.so, then runs each job as a user does.
 cd "$(dirname "$0")" || exit 1
-dotnet build src/ExecAction > /dev/null && cc -shared -fPIC -o stubs/libuser32.dll.so stubs/user32.c || exit 1
+dotnet build -v q src/ExecAction && cc -shared -fPIC -o stubs/libuser32.dll.so stubs/user32.c || exit 1
 export LD_LIBRARY_PATH=stubs TMPDIR=$(mktemp -d)
 passed=0
 failed=0
