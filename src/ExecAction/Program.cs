@@ -42,7 +42,7 @@ namespace ExecAction
 
             SendDataStruct dataStruct = new SendDataStruct
             {
-                dwData = (IntPtr)61181,
+                dwData = 61181,
                 strData = sArgs[0],
                 cbData = Encoding.Unicode.GetBytes(sArgs[0]).Length
             };
