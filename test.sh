@@ -3,6 +3,7 @@
 cd "$(dirname "$0")" || exit 1
 dotnet build -v q src/ExecAction && cc -shared -fPIC -o stubs/libuser32.dll.so stubs/user32.c || exit 1
 export LD_LIBRARY_PATH=stubs TMPDIR=$(mktemp -d)
+trap 'rm -rf "$TMPDIR"' EXIT
 passed=0
 failed=0
 
@@ -28,7 +29,6 @@ check "no argument" 1 "Usage:"
 run "bpu example.com"
 check "no Fiddler" 2 "ERROR: Fiddler window was not found."
 
-export TMPDIR=$(mktemp -d)
 exec 3< <(exec stubs/fiddler)
 read -r ready <&3
 run "bpu example.com"
